@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+using RhinoData;
+
+namespace Components.GHData
+{
+    /// <summary>
+    /// Grasshopper wrapper around a RhinoBody. It previews as a skeleton of line chains plus one
+    /// point per keypoint.
+    /// </summary>
+    public class GHBody : GH_Goo<RhinoBody>, IGH_PreviewData
+    {
+        public GHBody()
+        {
+        }
+
+        public GHBody(RhinoBody internal_data) : base(internal_data) { }
+        public GHBody(GH_Goo<RhinoBody> other) : base(other) { }
+
+        public override bool IsValid => true;
+        public override string TypeName => "人体数据";
+        public override string TypeDescription => "来自Zed的其中一个人体数据";
+        public override IGH_Goo Duplicate()
+        {
+            // Value must be set here; Duplicate, ToString and the previews all dereference it.
+            return new GHBody(Value.Duplicate());
+        }
+
+        public override string ToString()
+        {
+            return $"Body {Value.Id}";
+        }
+
+        /// <summary>
+        /// Keypoints needs at least 33 entries because the highest index in _connections is 32. A
+        /// lower count makes the lookup throw.
+        /// </summary>
+        public void DrawViewportWires(GH_PreviewWireArgs args)
+        {
+            // 获取关键点坐标
+            var keypoints = Value.Keypoints;
+
+            // 定义需要连接的关键点序列
+            var connections = _connections;
+
+            // 构建线段集合
+            var lines = new List<Line>();
+
+            // 遍历所有连接
+            foreach (var connection in connections)
+            {
+                // 按照序列创建线段
+                for (int i = 0; i < connection.Length - 1; i++)
+                {
+                    // Each chain is drawn as consecutive pairs, so n indices give n-1 segments;
+                    // the first chain of 9 gives 8. An invalid point drops only the segments
+                    // touching it.
+                    Point3d start = keypoints[connection[i]];
+                    Point3d end = keypoints[connection[i + 1]];
+
+                    // 检查点是否有效
+                    if (start.IsValid && end.IsValid)
+                    {
+                        lines.Add(new Line(start, end));
+                    }
+                }
+            }
+            
+            // All segments go out in one DrawLines call rather than one call per segment.
+            args.Pipeline.DrawLines(lines, args.Color, args.Thickness);
+            // 绘制关键点
+            foreach (var point in Value.Keypoints)
+            {
+                
+                args.Pipeline.DrawPoint(point, Rhino.Display.PointStyle.Simple, 2, args.Color);
+            }
+        }
+
+
+        public void DrawViewportMeshes(GH_PreviewMeshArgs args)
+        {
+            // 人体数据没有网格数据，所以这个方法为空
+        }
+
+        public BoundingBox ClippingBox
+        {
+            get
+            {
+                BoundingBox clippingBox = new BoundingBox();
+                foreach (var keypoint in Value.Keypoints)
+                {
+                    clippingBox.Union(keypoint);
+                }
+                return clippingBox;
+            }
+        }
+        
+        // 骨架连接关系定义（基于ZED Body Tracking结构）
+        
+        private static readonly int[][] _connections = {
+            new [] { 0, 1, 2, 4, 5, 6, 7, 8, 9 }, // 左手
+            new [] { 2, 11, 12, 13, 14, 15, 16}, // 左腿
+            new [] { 7,10}, // 左手指
+            new [] { 14, 17 }, // 左脚
+        
+            new [] { 0, 18, 19, 20, 21}, // 右手
+            new [] { 20, 32}, // 右手指
+        
+            new [] { 0, 22, 23, 24, 25}, // 右腿
+            new [] { 23, 24}, // 右脚
+        
+            new [] { 2, 3, 26, 27}, // 躯干
+            new[] { 29, 28,27, 30, 31}, // 头部
+            
+        };
+    }
+}
