@@ -3,8 +3,9 @@ using Data.Geometry;
 using Rhino.Geometry;
 using Vector3d = Data.Geometry.Vector3d;
 using Quaternion = Data.Geometry.Quaternion;
+using Transform = Rhino.Geometry.Transform;
 
-namespace Components
+namespace RhinoData
 {
     static class Utils
     {

@@ -63,7 +63,8 @@ namespace Components.Component
                 UniqueObjectId = uniqueObjectId,
                 Keypoints = keypoints,
                 LocalPositionPerJoint = localPositionPerJoint,
-                LocalOrientationPerJoint = localOrientationPerJoint
+                LocalOrientationPerJoint = localOrientationPerJoint,
+                GlobalRootOrientation = globalRootOrientation
             };
 
             var ghMacroBody = new GHMacroBody(rhinoMacroBody);

@@ -6,7 +6,6 @@ using Components.GHData;
 using Components.GHParam;
 using Data;
 using RhinoData;
-using RhinoData.Components;
 using Components.Properties;
 
 namespace Components.Component

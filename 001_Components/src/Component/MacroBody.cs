@@ -4,7 +4,6 @@ using Rhino.Geometry;
 using Grasshopper.Kernel;
 using Data;
 using RhinoData;
-using RhinoData.Components;
 using Components.GHData;
 using Components.GHParam;
 using Components.Properties;

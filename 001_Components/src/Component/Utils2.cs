@@ -67,6 +67,13 @@ namespace Components.Component
     Color.FromArgb(163, 102, 122)  // Dark-Pink (柔和的玫红)
     };
 
+        // 17 关节 CSV 的关节名称，按列的顺序
+        public static readonly List<string> Keypoints = new List<string>
+        {
+            "Hip", "RHip", "RKnee", "RFoot", "LHip", "LKnee", "LFoot", "Spine", "Thorax",
+            "Neck", "Head", "LShoulder", "LElbow", "LWrist", "RShoulder", "RElbow", "RWrist"
+        };
+
         // 预定义各关键点数量的骨架结构
         public static readonly Dictionary<int, int[][]> Connections = new Dictionary<int, int[][]>
     {
@@ -443,12 +450,13 @@ namespace Components.Component
 
                     // 计算足部压力中心和转向角度
                     var stridePoints = new Point3d[3];
-                    // Here all three foot points come from the closing row, so point 0 and point 2
-                    // are always identical.
+                    // As in CalculateStrides, point 0 is the trailing foot at the stride start (its
+                    // row is already in the cache); points 1 and 2 come from the closing row.
+                    var beginningKeypoints = keypointsCache[currentBeginningFrameIndex];
                     stridePoints[0] = new Point3d(
-                        keypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["X"].ToObject<double>(),
-                        keypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["Y"].ToObject<double>(),
-                        keypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["Z"].ToObject<double>()
+                        beginningKeypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["X"].ToObject<double>(),
+                        beginningKeypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["Y"].ToObject<double>(),
+                        beginningKeypoints[isLeftFootFirst ? rightZIndex : leftZIndex]["Z"].ToObject<double>()
 
                         );
 
