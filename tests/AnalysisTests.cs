@@ -187,21 +187,23 @@ namespace Tests
         [Fact]
         public void CalculateStrides2_finds_stride_and_double_support_rows()
         {
-            var keypoints = new Func<(double Left, double Right), string>(feet => "[{\"Keypoints\":[" + string.Join(",", Enumerable.Range(0, 34).Select(i =>
-                FormattableString.Invariant($"{{\"X\":0,\"Y\":{i},\"Z\":{(i == 21 ? feet.Left : i == 25 ? feet.Right : 1)}}}"))) + "]}]");
+            // Every keypoint of walk frame f stands at Y = f.
+            var keypoints = new Func<(double Left, double Right), int, string>((feet, frame) => "[{\"Keypoints\":[" + string.Join(",", Enumerable.Range(0, 34).Select(i =>
+                FormattableString.Invariant($"{{\"X\":{i},\"Y\":{frame},\"Z\":{(i == 21 ? feet.Left : i == 25 ? feet.Right : 1)}}}"))) + "]}]");
             var lines = new List<string[]> { new[] { "Body" } };
-            lines.AddRange(Walk.Select(feet => new[] { keypoints(feet) }));
+            lines.AddRange(Walk.Select((feet, frame) => new[] { keypoints(feet, frame) }));
 
             var strides = Components.Component.Utils2.CalculateStrides2(lines, 0, 0.1, out var indices, new List<int>(), out var doubleSupport,
                 out var footPoints, out _, out var connections, out var left, out _, out _, out _);
             Assert.Equal(1, strides);
             Assert.Equal(Enumerable.Range(1, 9), indices.AllData(true).Select(i => ((GH_Integer)i).Value));
             Assert.Equal(new[] { 7, 8 }, doubleSupport.AllData(true).Select(i => ((GH_Integer)i).Value));
-            Assert.Equal(new[] { 25.0, 21, 25 }, footPoints.AllData(true).Select(p => ((GH_Point)p).Value.Y));
+            // The trailing (right) foot at the first and last row, the leading (left) foot at the last.
+            Assert.Equal(new[] { new Point3d(25, 0, 0), new Point3d(21, 8, 0), new Point3d(25, 8, 0) }, footPoints.AllData(true).Select(p => ((GH_Point)p).Value));
             Assert.Equal(9, left.Count);
             Assert.Same(Components.Component.Utils2.Connections[34], connections);
 
-            lines.Add([keypoints((0, 0)).Replace(",{\"X\":0,\"Y\":33,\"Z\":1}", "")]);
+            lines.Add([keypoints((0, 0), 0).Replace(",{\"X\":33,\"Y\":0,\"Z\":1}", "")]);
             lines.RemoveRange(1, 9);
             Assert.Throws<InvalidOperationException>(() => Components.Component.Utils2.CalculateStrides2(lines, 0, 0.1, out _, new List<int>(),
                 out _, out _, out _, out _, out _, out _, out _, out _));
