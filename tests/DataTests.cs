@@ -45,6 +45,8 @@ namespace Tests
             var options = MessagePackSerializerOptions.Standard.WithResolver(CompositeResolver.Create(generated, StandardResolver.Instance));
             var bytes = MessagePackSerializer.Serialize(data);
             Assert.Equal(bytes, MessagePackSerializer.Serialize(data, options));
+            var mesh = new GrasshopperOutputData { Timestamp = 1, Message = "m", Mesh = new Mesh([new Vector3d(1, 2, 3)], [[0, 0, 0]], [new Color(1, 0, 0, 1)]) };
+            Assert.Equal(MessagePackSerializer.Serialize(mesh), MessagePackSerializer.Serialize(mesh, options));
 
             var body = Assert.Single(MessagePackSerializer.Deserialize<GrasshopperInputData>(bytes, options).Bodies);
             Assert.Equal(Body(3).Keypoints, body.Keypoints);

@@ -36,6 +36,13 @@ namespace Tests
             _listener.Stop();
         }
 
+        private static byte[] Read(Stream stream, int length)
+        {
+            var bytes = new byte[length];
+            for (int read = 0; read < length;) read += stream.Read(bytes, read, length - read);
+            return bytes;
+        }
+
         private static byte[] Frame(byte[] body) => BitConverter.GetBytes(body.Length).Concat(body).ToArray();
 
         [Fact]
@@ -45,11 +52,7 @@ namespace Tests
             transporter.Enqueue(new PythonOutputData { Timestamp = 4, Message = "hi" });
 
             var stream = _peer.GetStream();
-            var length = new byte[4];
-            Assert.Equal(4, stream.Read(length, 0, 4));
-            var body = new byte[BitConverter.ToInt32(length, 0)];
-            for (int read = 0; read < body.Length;) read += stream.Read(body, read, body.Length - read);
-            var message = MessagePackSerializer.Deserialize<Message>(body);
+            var message = MessagePackSerializer.Deserialize<Message>(Read(stream, BitConverter.ToInt32(Read(stream, 4), 0)));
             Assert.Equal("PythonOutputData", message.Name);
             Assert.Equal("hi", MessagePackSerializer.Deserialize<PythonOutputData>(message.Body).Message);
 
@@ -76,18 +79,20 @@ namespace Tests
                 asked.Add(message.Name);
                 return int.Parse(message.Name) % 2 == 0;
             };
-            // A message bigger than the socket's buffers holds the sender until the peer reads, so
-            // the next ten wait in the queue together.
+            // A message bigger than the socket's buffers holds the sender, once it has started on
+            // it, until the peer reads; meanwhile the next ten wait in the queue together.
             transporter.EnqueueMessage(new Message { Name = "big", Body = new byte[64 << 20] });
-            Thread.Sleep(300);
+            var stream = _peer.GetStream();
+            var bigLength = BitConverter.ToInt32(Read(stream, 4), 0);
             for (int i = 0; i < 10; i++) transporter.EnqueueMessage(new Message { Name = i.ToString(), Body = [] });
+            Read(stream, bigLength);
 
             using var peer = new DataTransporter(_peer, _cts.Token);
             var received = new List<string>();
-            for (int i = 0; i < 8; i++) received.Add((await peer.ReceiveMessage()).Name);
+            for (int i = 0; i < 7; i++) received.Add((await peer.ReceiveMessage()).Name);
 
             Assert.Equal(new[] { "0", "1", "2", "3", "4" }, asked);
-            Assert.Equal(new[] { "big", "1", "3", "5", "6", "7", "8", "9" }, received);
+            Assert.Equal(new[] { "1", "3", "5", "6", "7", "8", "9" }, received);
         }
     }
 }
