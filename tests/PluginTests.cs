@@ -51,7 +51,7 @@ namespace Tests
         {
             var keypoints = Gh.Points(34);
             var construct = new ConstructBody().Set("Id", 7).Set("UniqueObjectId", "u7").Set("ActionState", 1)
-                .Set("Position", new Point3d(1, 2, 3)).Set("Velocity", "0,1,0")
+                .Set("Position", "{1, 2, 3}").Set("Velocity", "0,1,0")
                 .Set("Keypoints", keypoints.Cast<object>().ToArray()).Set("KeypointConfidence", 0.5, 0.25);
             var deconstruct = new DeconstructBody().Wire("Body", construct, "Body");
             Gh.Run(construct, deconstruct);
@@ -68,19 +68,21 @@ namespace Tests
         [Fact]
         public void GeneralBody_deconstructs_and_constructs_again()
         {
-            var general = new GeneralBody().Set("Body", new GHBody(RhinoDataTests.Body(1)));
+            var general = new GeneralBody().Set("Body", new GHBody(RhinoDataTests.Body(1)), new GHBody(RhinoDataTests.Body(2)));
             var deconstruct = new DeconstructGeneralBody().Wire("GeneralBody", general, "GeneralBody");
             var construct = new ConstructGeneralBody();
             foreach (var part in construct.Params.Input) construct.Wire(part.Name, deconstruct, part.Name);
             Gh.Run(general, deconstruct, construct);
 
-            Assert.Equal(new Line(1, 0.5, 0, 1, 0.5, 2), deconstruct.One<Line>("CenterAxis"));
-            Assert.Equal(0.2, deconstruct.One<double>("Radius"), 6);
-            Assert.Equal(8, deconstruct.Out("BoundingBox").Count);
-            var rebuilt = construct.One<RhinoData.RhinoGeneralBody>("GeneralBody");
-            Assert.Equal(1, rebuilt.Id);
-            Assert.Equal(new Vector3d(1, 0, 0), rebuilt.Orientation);
-            Assert.Equal(1.8, rebuilt.BoundingColumn.TotalHeight, 6);
+            // One solution a body: item outputs line up, the list output gets a branch a body.
+            Assert.Equal(new object[] { 1, 2 }, deconstruct.Out("Id"));
+            Assert.Equal(new Line(1, 0.5, 0, 1, 0.5, 2), deconstruct.Out("CenterAxis")[1]);
+            Assert.Equal(0.2, (double)deconstruct.Out("Radius")[0], 6);
+            Assert.Equal(new[] { 8, 8 }, deconstruct.Tree("BoundingBox").Paths.Select(p => deconstruct.Tree("BoundingBox").get_Branch(p).Count));
+            var rebuilt = construct.Out("GeneralBody").Cast<RhinoData.RhinoGeneralBody>().ToList();
+            Assert.Equal(new[] { 1, 2 }, rebuilt.Select(body => body.Id));
+            Assert.Equal(new Vector3d(1, 0, 0), rebuilt[0].Orientation);
+            Assert.Equal(1.8, rebuilt[1].BoundingColumn.TotalHeight, 6);
         }
 
         [Fact]

@@ -156,12 +156,12 @@ namespace Grasshopper.Kernel
             _messages.Clear();
             Params.Input.ForEach(param => param.CollectData());
             Params.Output.ForEach(param => param.ClearData());
-            var iterations = Params.Input
+            var iterations = Math.Max(1, Params.Input
                 .Select(param => param.Access == GH_ParamAccess.item ? param.VolatileDataCount
                     : param.Access == GH_ParamAccess.list ? param.VolatileData.PathCount : 1)
-                .DefaultIfEmpty(1).Max();
+                .DefaultIfEmpty(1).Max());
             var access = new GH_StructureIterator(this, iterations > 1);
-            for (access.Iteration = 0; access.Iteration < Math.Max(1, iterations); access.Iteration++)
+            for (access.Iteration = 0; access.Iteration < iterations; access.Iteration++)
             {
                 try
                 {
