@@ -133,8 +133,6 @@ namespace Grasshopper.Kernel
         internal GH_Document Document { get; set; }
         internal bool Expired { get; set; }
 
-        public GH_Document OnPingDocument() => Document;
-
         /// <summary>Expires this component; with recompute, its document solves it and everything after it.</summary>
         public void ExpireSolution(bool recompute)
         {
