@@ -68,20 +68,21 @@ namespace Tests
         public void CorrectBody_maps_every_point_field_and_scales_the_dimensions()
         {
             var body = Body(1);
+            body.GlobalRootOrientation = new Quaternion(0.6f, 0, 0, 0.8f);
             var half = (float)Math.Sqrt(0.5);
             body.CorrectBody(new Transform(new Vector3d(1, 0, 0), new Quaternion(0, 0, half, half), 2));
 
             Near(new Vector3d(1, 2, 0), body.Position);
-            Near(new Vector3d(-1, 0, 0), body.Velocity);
+            // Velocity and the parent-relative joint positions are turned and scaled, not moved.
+            Near(new Vector3d(-2, 0, 0), body.Velocity);
             Near(new Vector3d(1, 0, 2), body.HeadPosition);
             Near(new Vector3d(2, 4, 6), body.Dimensions);
             Near(new Vector3d(-1, 2, 2), body.BoundingBox[0]);
             Near(new Vector3d(1, 4, 0), body.HeadBoundingBox[0]);
             Near(new Vector3d(1, 6, 2), body.Keypoints[3]);
-            Near(new Vector3d(-1, 0, 0), body.LocalPositionPerJoint[0]);
-            // (0,0,0.6,0.8) * (0,0,√½,√½) is a rotation about Z by the sum of both angles.
-            Assert.Equal(0.6 * half + 0.8 * half, body.GlobalRootOrientation.Z, 5);
-            Assert.Equal(0.8 * half - 0.6 * half, body.GlobalRootOrientation.W, 5);
+            Near(new Vector3d(-2, 0, 0), body.LocalPositionPerJoint[0]);
+            // The root turns Y to (0, 0.28, 0.96) about X; the transform then turns that about Z.
+            Near(new Vector3d(-0.28f, 0, 0.96f), body.GlobalRootOrientation.Rotate(new Vector3d(0, 1, 0)));
         }
 
         [Fact]
@@ -94,14 +95,14 @@ namespace Tests
         }
 
         [Fact]
-        public void Mesh_needs_three_indices_a_face_and_compares_faces_by_reference()
+        public void Mesh_needs_three_indices_a_face_and_compares_faces_by_their_indices()
         {
             var mesh = new Mesh();
             Assert.Throws<ArgumentException>(() => mesh.AddFace([0, 1]));
             var face = new[] { 0, 1, 2 };
             var a = new Mesh([new Vector3d(0, 0, 0)], [face], [new Color(1, 0, 0, 1)]);
             Assert.True(a == new Mesh([new Vector3d(0, 0, 0)], [face], [new Color(1, 0, 0, 1)]));
-            Assert.False(a == new Mesh([new Vector3d(0, 0, 0)], [new[] { 0, 1, 2 }], [new Color(1, 0, 0, 1)]));
+            Assert.True(a == new Mesh([new Vector3d(0, 0, 0)], [new[] { 0, 1, 2 }], [new Color(1, 0, 0, 1)]));
             Assert.False(a == new Mesh([new Vector3d(0, 0, 0)], [face], [new Color(0, 0, 1, 1)]));
             // Colours left out get one empty entry a vertex; AddVertex fills in opaque white.
             var plain = new Mesh([new Vector3d(0, 0, 0)], []);
@@ -173,6 +174,22 @@ namespace Tests
             stream.ReadTimeout = 5000;
             Assert.Equal(0, stream.Read(new byte[1], 0, 1));
             Assert.Single(frames);
+            listener.Stop();
+        }
+
+        [Fact]
+        public void Receiver_Close_ends_a_read_that_waits_for_data()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using var receiver = new Receiver("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using var peer = listener.AcceptTcpClient();
+            Thread.Sleep(50);
+            receiver.Close();
+
+            var stream = peer.GetStream();
+            stream.ReadTimeout = 5000;
+            Assert.Equal(0, stream.Read(new byte[1], 0, 1));
             listener.Stop();
         }
     }

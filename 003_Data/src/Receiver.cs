@@ -27,6 +27,8 @@ public class Receiver : IDisposable
         _client = new TcpClient(serverIp, port);
         _stream = _client.GetStream();
         _token = token;
+        // 外部令牌取消时同样关闭连接
+        token?.Register(Close);
         Task.Run(StartReceiving); // 启动接收任务
     }
 
@@ -103,9 +105,10 @@ public class Receiver : IDisposable
 
     public void Close()
     {
-        // Cancellation is checked only between frames. A blocking read keeps waiting until data
-        // arrives or the stream closes.
+        // Cancellation is checked only between frames, so the connection is closed too: that
+        // ends a read that is waiting for data.
         _innerCts.Cancel(); // 停止接收任务
+        _client.Close();
     }
 
     public void Dispose()

@@ -82,19 +82,19 @@ namespace Data.DTO
         public void CorrectBody(Transform transform)
         {
             Position = transform.TransformPoint(Position);
-            // Velocity goes through the full point transform, so it also picks up Position as an
-            // offset.
-            Velocity = transform.TransformPoint(Velocity);
+            // Velocity is a direction: it is scaled and rotated, never shifted by Position.
+            Velocity = transform.Rotation.Rotate(Velocity * transform.Scale);
             HeadPosition = transform.TransformPoint(HeadPosition);
             // Dimensions are scaled only, not rotated or shifted.
             Dimensions *= transform.Scale;
             BoundingBox = Array.ConvertAll(BoundingBox, point => transform.TransformPoint(point));
             HeadBoundingBox = Array.ConvertAll(HeadBoundingBox, point => transform.TransformPoint(point));
             Keypoints = Array.ConvertAll(Keypoints, point => transform.TransformPoint(point));
-            // Local joint positions get the same full transform as world points.
-            LocalPositionPerJoint = Array.ConvertAll(LocalPositionPerJoint, point => transform.TransformPoint(point));
-            // The transform rotation is multiplied on the right of the existing root orientation.
-            GlobalRootOrientation *= transform.Rotation;
+            // Local joint positions are offsets from the parent joint, so they get no translation.
+            LocalPositionPerJoint = Array.ConvertAll(LocalPositionPerJoint, point => transform.Rotation.Rotate(point * transform.Scale));
+            // The transform rotation is applied after the root orientation, mapping it into the
+            // transform's space.
+            GlobalRootOrientation = transform.Rotation * GlobalRootOrientation;
         }
     }
 }

@@ -62,10 +62,9 @@ namespace Data.Geometry
             if (ReferenceEquals(a, b)) return true;
             if (a is null || b is null) return false;
 
-            // Faces compare with the default array equality, which is by reference. Two meshes
-            // with identical but separate face arrays are not equal.
+            // Faces compare by their indices, so separate but identical face arrays are equal.
             return a.Vertices.SequenceEqual(b.Vertices) &&
-                   a.Faces.SequenceEqual(b.Faces) &&
+                   a.Faces.Count == b.Faces.Count && a.Faces.Zip(b.Faces, (x, y) => x.SequenceEqual(y)).All(equal => equal) &&
                    a.Colors.SequenceEqual(b.Colors);
         }
 
@@ -80,17 +79,16 @@ namespace Data.Geometry
         }
 
         /// <summary>
-        /// This uses the list reference hashes, not the contents. Meshes that are equal by == can
-        /// therefore hash differently.
+        /// Hashes the contents, so meshes that are equal by == hash the same.
         /// </summary>
         public override int GetHashCode()
         {
             unchecked
             {
                 var hash = 17;
-                hash = hash * 23 + Vertices.GetHashCode();
-                hash = hash * 23 + Faces.GetHashCode();
-                hash = hash * 23 + Colors.GetHashCode();
+                foreach (var vertex in Vertices) hash = hash * 23 + (vertex?.GetHashCode() ?? 0);
+                foreach (var face in Faces) foreach (var index in face) hash = hash * 23 + index;
+                foreach (var color in Colors) hash = hash * 23 + (color?.GetHashCode() ?? 0);
                 return hash;
             }
         }
