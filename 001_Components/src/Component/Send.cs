@@ -69,15 +69,16 @@ namespace Components.Component
                 Message = message
             };
 
-            // 检查 Transporter 实例
-            if (Transporter == null)
+            // 检查 Transporter 实例（只读取一次，连接可能在另一个线程上被关闭）
+            var transporter = Transporter;
+            if (transporter == null)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Transporter is not available.");
                 return;
             }
 
             // 将数据加入发送队列
-            Transporter.Enqueue(outputData);
+            transporter.Enqueue(outputData);
         }
 
         private Data.Geometry.Mesh ConvertToDataMesh(Rhino.Geometry.Mesh rhinoMesh)
