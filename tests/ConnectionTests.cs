@@ -59,10 +59,17 @@ namespace Tests
                 Gh.Until(() => received != null && Log.Contains("client identified as Grasshopper"));
                 Assert.Equal(MotionServer.ReadRecording(Gh.Recording)[0].Timestamp, received.Timestamp);
 
+                // A new port with Run still true moves the connection to that server.
+                var otherLog = new StringWriter();
+                using var other = new MotionServer(0, Gh.Recording, 20, false, otherLog);
+                other.Start();
+                connector.Set("Port", other.Port).ExpireSolution(true);
+                Gh.Until(() => Log.Contains("client left") && otherLog.ToString().Contains("client identified as Grasshopper"));
+
                 connector.Set("Run", false).ExpireSolution(true);
                 Assert.Equal("未连接", connector.Message);
                 Assert.Null(ServerConnector.Transporter);
-                Gh.Until(() => Log.Contains("client left"));
+                Gh.Until(() => otherLog.ToString().Contains("client left"));
             }
             finally
             {
@@ -87,6 +94,9 @@ namespace Tests
         public void Receive_outputs_the_latest_frame_on_its_timer()
         {
             var receive = new Receive().Set("Interval", 50);
+            // Deleted, then restored by undo: the same instance comes back and still receives.
+            _document.AddObject(receive, false);
+            _document.RemoveObject(receive, false);
             Solve(Connector(_server.Port), receive);
             Gh.Until(() => receive.Out("Body").Count > 0);
 

@@ -140,6 +140,10 @@ namespace Grasshopper.Kernel
             if (recompute) Document?.NewSolution(false);
         }
 
+        public virtual void AddedToDocument(GH_Document document)
+        {
+        }
+
         public virtual void RemovedFromDocument(GH_Document document)
         {
         }

@@ -39,6 +39,7 @@ namespace Grasshopper.Kernel
         {
             Objects.Add(obj);
             obj.Document = this;
+            obj.AddedToDocument(this);
             obj.Expired = true;
             if (update) NewSolution(false);
             return true;

@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Transporter;
 using Components.GHData;
 using Components.GHParam;
@@ -88,17 +89,19 @@ namespace Components.Component
                 _outputTimer.Interval = interval;
             }
 
+            // 取出并清空_latestInputData：一次取出整帧，求解期间到达的帧留到下一次
+            var latestInputData = Interlocked.Exchange(ref _latestInputData, null);
             // 检查最新输入数据是否存在
-            if (_latestInputData != null)
+            if (latestInputData != null)
             {
                 // 将数据转换为 Grasshopper 类型
-                var timestamp = _latestInputData.Timestamp;
-                var bodies = _latestInputData.Bodies
+                var timestamp = latestInputData.Timestamp;
+                var bodies = latestInputData.Bodies
                     .Select(body => new GHBody(new RhinoBody(body)))
                     .ToList();
-                var pyMessage = _latestInputData.PyMessage;
-                Point3d RCSLocation = RhinoData.Utils.ToPoint3d(_latestInputData.RCSLocation);
-                Transform RCSOrientation = RhinoData.Utils.ToTransform(_latestInputData.RCSOrientation);
+                var pyMessage = latestInputData.PyMessage;
+                Point3d RCSLocation = RhinoData.Utils.ToPoint3d(latestInputData.RCSLocation);
+                Transform RCSOrientation = RhinoData.Utils.ToTransform(latestInputData.RCSOrientation);
                 Plane RCSPlane = new Plane(Plane.WorldXY);
                 RCSPlane.Transform(RCSOrientation);
                 RCSPlane.Origin = RCSLocation;
@@ -109,9 +112,6 @@ namespace Components.Component
                 DA.SetDataList("Body", bodies);
                 DA.SetData("PyMessage", pyMessage);
                 DA.SetData("RCSLocation", ghPlane);
-
-                //清空_latestInputData
-                _latestInputData = null;
             }
         }
 
@@ -136,6 +136,14 @@ namespace Components.Component
             }
         }
 
+        // 组件（再次）加入文档时重新订阅，例如撤销删除之后
+        public override void AddedToDocument(GH_Document document)
+        {
+            ServerConnector.OnDataReceived -= OnDataReceived;
+            ServerConnector.OnDataReceived += OnDataReceived;
+            base.AddedToDocument(document);
+        }
+
         // 组件移除处理
         public override void RemovedFromDocument(GH_Document document)
         {
@@ -158,10 +166,8 @@ namespace Components.Component
         {
             get
             {
-                using (MemoryStream stream = new MemoryStream(Properties.Resources.RECEIVE))
-                {
-                    return new System.Drawing.Bitmap(stream);
-                }
+                // GDI+ 要求流在位图的整个生命周期内保持打开，所以这里不释放它
+                return new System.Drawing.Bitmap(new MemoryStream(Properties.Resources.RECEIVE));
             }
         }
 

@@ -20,6 +20,7 @@ namespace Components.Component
     public class ServerConnector : GH_Component
     {
         private TcpClient _client;
+        private string _address;
         private CancellationTokenSource _cts;
         /// <summary>
         /// Static, so every instance of this component shares one transporter; connecting or
@@ -74,9 +75,9 @@ namespace Components.Component
                 return;
             }
 
-            // Reconnects only when there is no live socket, so re-solving with Run still true
-            // keeps the current connection.
-            if (_client == null || !_client.Connected)
+            // Reconnects only when there is no live socket or Host or Port changed, so re-solving
+            // with the same address and Run still true keeps the current connection.
+            if (_client == null || !_client.Connected || _address != $"{host}:{port}")
             {
                 ConnectToServer(host, port);
             }
@@ -89,6 +90,7 @@ namespace Components.Component
             _cts = new CancellationTokenSource();
             // Connects synchronously; an unreachable host throws here and leaves _client null.
             _client = new TcpClient(host, port);
+            _address = $"{host}:{port}";
             Transporter = new DataTransporter(_client, _cts.Token);
 
             // Identifies this client as Grasshopper, queued before the receive loop starts.
@@ -111,7 +113,10 @@ namespace Components.Component
                 }
                 catch
                 {
-                    CloseConnection();
+                    // A loop that was cancelled leaves the connection alone: it may already be a
+                    // new one.
+                    if (!token.IsCancellationRequested)
+                        CloseConnection();
                     break;
                 }
             }
