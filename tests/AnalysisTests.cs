@@ -86,13 +86,15 @@ namespace Tests
             var extract34 = new KeypointsExtract().Set("FilePath", Gh.Recording);
             var parse34 = new KeypointsParser34().Wire("FileKeypoints", extract34, "FileKeypoints");
             var parse18 = new KeypointsParser18().Set("FileKeypoints", Enumerable.Range(0, 18).Select(i => (object)$"{{{i}, 0, 0}}").ToArray());
-            var parse38 = new KeypointsParser38().Set("FileKeypoints", Enumerable.Range(0, 38).Select(i => (object)$"{i} 0 0").ToArray());
-            Gh.Run(extract17, parse17, extract34, parse34, parse18, parse38);
+            var parse38 = new KeypointsParser38().Set("FileKeypoints", Enumerable.Range(0, 38).Select(i => (object)$"{i}.5 0 0").ToArray());
+            // Dot decimals read the same on a machine that writes decimal commas.
+            Gh.InGermanCulture(() => Gh.Run(extract17, parse17, extract34, parse34, parse18, parse38));
 
             Assert.Equal(new object[] { new Point3d(0.1, 0.3, 0), new Point3d(0.1, 0.4, 0.2), new Point3d(0.1, 0.5, 0.2) }, parse17.Out("RFoot"));
             Assert.Equal(21, parse34.Out("LeftFoot").Count);
+            Gh.Near(((GH_Point)extract34.Tree("FileKeypoints").get_Branch(1)[21]).Value, (Point3d)parse34.Out("LeftFoot")[0]);
             Assert.Equal(new Point3d(17, 0, 0), parse18.One<Point3d>("LeftEar"));
-            Assert.Equal(new Point3d(37, 0, 0), parse38.One<Point3d>("RightHandPinky1"));
+            Assert.Equal(new Point3d(37.5, 0, 0), parse38.One<Point3d>("RightHandPinky1"));
         }
 
         [Fact]
@@ -156,7 +158,7 @@ namespace Tests
             var interval = new DeconstructBody().Set("Body", new GHBody(RhinoDataTests.Body(2)));
             var strides = new StridesAnalyze().Set("FilePath", Gh.Temp("walk17.csv", Csv17(Walk))).Set("ZThreshold", 0.1).Set("FrameIndex", 1)
                 .Wire("FrameInterval", interval, "Id");
-            Gh.Run(interval, strides);
+            Gh.InGermanCulture(() => Gh.Run(interval, strides));
 
             Assert.Equal(1, strides.One<int>("Strides"));
             Assert.Equal(Enumerable.Range(0, 9).Select(i => i.ToString()), strides.Tree("StrideIndices").AllData(true).Select(i => i.ToString()));
@@ -197,7 +199,7 @@ namespace Tests
                 out var footPoints, out _, out var connections, out var left, out _, out _, out _);
             Assert.Equal(1, strides);
             Assert.Equal(Enumerable.Range(1, 9), indices.AllData(true).Select(i => ((GH_Integer)i).Value));
-            Assert.Equal(new[] { 7, 8 }, doubleSupport.AllData(true).Select(i => ((GH_Integer)i).Value));
+            Assert.Equal(new[] { 7, 8, 9 }, doubleSupport.AllData(true).Select(i => ((GH_Integer)i).Value));
             // The trailing (right) foot at the first and last row, the leading (left) foot at the last.
             Assert.Equal(new[] { new Point3d(25, 0, 0), new Point3d(21, 8, 0), new Point3d(25, 8, 0) }, footPoints.AllData(true).Select(p => ((GH_Point)p).Value));
             Assert.Equal(9, left.Count);
@@ -229,7 +231,7 @@ namespace Tests
             Assert.Equal(new[] { 0.8, 0.8 }, length.Out("StrideLengths").Select(c => Math.Round((double)c, 6)));
             Assert.Equal(new[] { 0.711, 0.711 }, velocity.Out("StrideVelocities").Select(c => Math.Round((double)c, 3)));
             Assert.Equal(new[] { 0.1, 0.1 }, width.Out("StrideWidths").Select(c => Math.Round((double)c, 6)));
-            Assert.Equal(new object[] { 0.75, 0.375 }, support.Out("Durations"));
+            Assert.Equal(new object[] { 0.75, 0.5 }, support.Out("Durations"));
             Assert.Equal(new[] { 9 * 33, 8 * 33 }, cadence.Tree("VisualLines").Paths.Select(p => cadence.Tree("VisualLines").get_Branch(p).Count));
         }
 
@@ -287,6 +289,18 @@ namespace Tests
         public void DoubleSupport_colours_from_red_at_0_1_to_blue_at_0_3(int frames, int frameRate, int r, int g, int b) =>
             Assert.Equal(Color.FromArgb(r, g, b).ToArgb(), Colour(new DoubleSupportTimeVisualizer().Set("DoubleSupportFrames", Frames(frames))
                 .Set("PoseLines", Pose).Set("FrameRate", frameRate)));
+
+        [Fact]
+        public void Velocity_and_width_keep_each_stride_colour_after_a_stride_without_pose_lines()
+        {
+            // Stride 0 (frame 5) has no pose lines; stride 1 (frame 0) is red in both.
+            var velocity = new VisualizeStrideVelocity().SetTree("StrideIndices", [5], [0]).Set("PoseLines", Pose)
+                .Set("StrideLengths", 0.5, 2).Set("FrameRate", 1);
+            var width = new VisualizeStrideWidth().SetTree("StrideIndices", [5], [0]).Set("PoseLines", Pose).Set("StrideOrientations", Vector3d.YAxis, Vector3d.YAxis)
+                .SetTree("StrideFootPoints", [Point3d.Origin, Point3d.Origin, Point3d.Origin], [Point3d.Origin, new Point3d(-0.2, 0.5, 0), new Point3d(0, 1, 0)]);
+            Assert.Equal(Color.Red.ToArgb(), Colour(velocity));
+            Assert.Equal(Color.Red.ToArgb(), Colour(width));
+        }
 
         [Fact]
         public void Visualizers_refuse_pose_lines_that_are_not_lines()

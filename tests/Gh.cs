@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
 using Rhino.Display;
 using Rhino.Geometry;
 using Xunit;
@@ -34,6 +36,16 @@ namespace Tests
         public static T Wire<T>(this T component, string input, GH_Component source, string output) where T : GH_Component
         {
             component.Params.Input.Single(p => p.Name == input).AddSource(source.Params.Output.Single(p => p.Name == output));
+            return component;
+        }
+
+        /// <summary>Wires in a tree with one branch a list, {0}, {1}, …</summary>
+        public static T SetTree<T>(this T component, string input, params object[][] branches) where T : GH_Component
+        {
+            var source = new Param_Value(typeof(object), input, input, "", GH_ParamAccess.tree);
+            for (int i = 0; i < branches.Length; i++)
+                foreach (var item in branches[i]) source.AddVolatileData(new GH_Path(i), item);
+            component.Params.Input.Single(p => p.Name == input).AddSource(source);
             return component;
         }
 
@@ -67,6 +79,15 @@ namespace Tests
                 System.Threading.Thread.Sleep(10);
             }
             Assert.True(condition());
+        }
+
+        /// <summary>Runs the action on a machine whose culture writes decimal commas and groups with dots.</summary>
+        public static void InGermanCulture(Action action)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         public static string Temp(string name, string content)

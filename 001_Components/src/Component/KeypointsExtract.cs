@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -116,7 +117,7 @@ namespace Components.Component
                         double x, y, z;
                         // One unparsable coordinate aborts the whole extraction, and the status
                         // reports the row and joint index.
-                        if (double.TryParse(points[3 * j + 1], out x) && double.TryParse(points[3 * j + 2], out y) && double.TryParse(points[3 * j + 3], out z))
+                        if (double.TryParse(points[3 * j + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && double.TryParse(points[3 * j + 2], NumberStyles.Float, CultureInfo.InvariantCulture, out y) && double.TryParse(points[3 * j + 3], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
                         {
                             newPoints.Add(new Point3d(x, y, z));
                         }

@@ -197,7 +197,7 @@ namespace Components.Component
                                 // On a parse error the row is still written with "[]" and the loop
                                 // continues, unlike the first pass, which aborts.
                                 newRow[bodyIndex] = "[]";
-                                DA.SetData(0, $"解析Body列时出错 @ 第{i}行: {ex.Message}");
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"解析Body列时出错 @ 第{i}行: {ex.Message}");
                             }
                         }
 
@@ -211,10 +211,11 @@ namespace Components.Component
 
                     csv.Flush();
                 }
-                // The status flags a file that received no body data for its person.
+                // A warning flags a file that received no body data for its person; the final
+                // status would overwrite it.
                 if (!hasWrittenData)
                 {
-                    DA.SetData(0, $"文件 {newFileName} 中没有写入任何数据");
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"文件 {newFileName} 中没有写入任何数据");
                 }
             }
 

@@ -7,6 +7,7 @@ using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -69,6 +70,11 @@ namespace Components.Component
             if (!DA.GetData(0, ref filePath)) return;
             if (!DA.GetData(1, ref zThreshold)) return;
             if (!DA.GetData(2, ref frameIndex)) return;
+
+            // 清除上一个文件的预览，读不了的文件不再显示旧的线段
+            poseLineColors.Clear();
+            poseLinesStructure = new GH_Structure<GH_Line>();
+            singleFrameLines.Clear();
 
             var lines = Utils2.ReadCsvWithTextFieldParser(filePath);
             if (lines.Count == 0)
@@ -138,17 +144,17 @@ namespace Components.Component
                 for (int i = 1; i < lines.Count; i++)
                 {
                     string[] fields = lines[i];
-                    allLeftZ.Add(double.Parse(fields[lfootIndex]));
-                    allRightZ.Add(double.Parse(fields[rfootIndex]));
+                    allLeftZ.Add(double.Parse(fields[lfootIndex], CultureInfo.InvariantCulture));
+                    allRightZ.Add(double.Parse(fields[rfootIndex], CultureInfo.InvariantCulture));
                     Vector3d lshoulder = new Vector3d(
-                        double.Parse(fields[lshoulderXIndex]),
-                        double.Parse(fields[lshoulderYIndex]),
-                        double.Parse(fields[lshoulderZIndex])
+                        double.Parse(fields[lshoulderXIndex], CultureInfo.InvariantCulture),
+                        double.Parse(fields[lshoulderYIndex], CultureInfo.InvariantCulture),
+                        double.Parse(fields[lshoulderZIndex], CultureInfo.InvariantCulture)
                     );
                     Vector3d rshoulder = new Vector3d(
-                        double.Parse(fields[rshoulderXIndex]),
-                        double.Parse(fields[rshoulderYIndex]),
-                        double.Parse(fields[rshoulderZIndex])
+                        double.Parse(fields[rshoulderXIndex], CultureInfo.InvariantCulture),
+                        double.Parse(fields[rshoulderYIndex], CultureInfo.InvariantCulture),
+                        double.Parse(fields[rshoulderZIndex], CultureInfo.InvariantCulture)
                     );
                     Vector3d orientation = Utils2.CalculateOrientation(lshoulder, rshoulder);
                     allOrientations.Add(orientation);
@@ -173,9 +179,9 @@ namespace Components.Component
                     // 提取所有关键点的三维坐标
                     for (int j = 0; j < 17; j++) // Noitom模型有17个关键点
                     {
-                        if (double.TryParse(fields[3 * j + 1], out double x) &&
-                            double.TryParse(fields[3 * j + 2], out double y) &&
-                            double.TryParse(fields[3 * j + 3], out double z))
+                        if (double.TryParse(fields[3 * j + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out double x) &&
+                            double.TryParse(fields[3 * j + 2], NumberStyles.Float, CultureInfo.InvariantCulture, out double y) &&
+                            double.TryParse(fields[3 * j + 3], NumberStyles.Float, CultureInfo.InvariantCulture, out double z))
                         {
                             pointsList.Add(new Point3d(x, y, z));
                         }

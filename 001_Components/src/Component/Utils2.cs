@@ -245,11 +245,11 @@ namespace Components.Component
                     var stridePoints = new Point3d[3];
                     // Point 0 is the trailing foot at the stride start, point 1 is the leading
                     // foot at the end, and point 2 is the trailing foot at the end. The column
-                    // lookups depend on the exact header names, and double.Parse uses the current
-                    // culture.
-                    stridePoints[0] = new Point3d(double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_x" : "LFoot_x")]), double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_y" : "LFoot_y")]), double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_z" : "LFoot_z")]));
-                    stridePoints[1] = new Point3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_x" : "RFoot_x")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_y" : "RFoot_y")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_z" : "RFoot_z")]));
-                    stridePoints[2] = new Point3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_x" : "LFoot_x")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_y" : "LFoot_y")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_z" : "LFoot_z")]));
+                    // lookups depend on the exact header names, and double.Parse reads dot decimals
+                    // whatever the machine's culture.
+                    stridePoints[0] = new Point3d(double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_x" : "LFoot_x")], CultureInfo.InvariantCulture), double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_y" : "LFoot_y")], CultureInfo.InvariantCulture), double.Parse(lines[beginningFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_z" : "LFoot_z")], CultureInfo.InvariantCulture));
+                    stridePoints[1] = new Point3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_x" : "RFoot_x")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_y" : "RFoot_y")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "LFoot_z" : "RFoot_z")], CultureInfo.InvariantCulture));
+                    stridePoints[2] = new Point3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_x" : "LFoot_x")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_y" : "LFoot_y")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, isLeftFootFirst ? "RFoot_z" : "LFoot_z")], CultureInfo.InvariantCulture));
 
                     var path = new GH_Path(strideCount - 1);
                     StrideFootPoints.Append(new GH_Point(stridePoints[0]), path);
@@ -257,8 +257,8 @@ namespace Components.Component
                     StrideFootPoints.Append(new GH_Point(stridePoints[2]), path);
 
                     // Heading is taken from the shoulders in the closing frame of the stride.
-                    Vector3d LeftShoulder = new Vector3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_x")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_y")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_z")]));
-                    Vector3d RightShoulder = new Vector3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_x")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_y")]), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_z")]));
+                    Vector3d LeftShoulder = new Vector3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_x")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_y")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "LShoulder_z")], CultureInfo.InvariantCulture));
+                    Vector3d RightShoulder = new Vector3d(double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_x")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_y")], CultureInfo.InvariantCulture), double.Parse(lines[endFrameIndex + 1][Array.IndexOf(headers, "RShoulder_z")], CultureInfo.InvariantCulture));
                     var orientation = CalculateOrientation(LeftShoulder, RightShoulder);
                     StrideOrientations.Add(orientation);
                 }
@@ -517,9 +517,8 @@ namespace Components.Component
             if (isInDoubleSupport)
             {
                 GH_Path doubleSupportPath = new GH_Path(DoubleSupportFrames.PathCount);
-                // The bound is LeftZ.Count, which is one less than the last row number, so the
-                // final row is not included in this run.
-                for (int k = doubleSupportStart; k < LeftZ.Count; k++)
+                // Indices are row numbers, so the run goes up to the last row inclusive.
+                for (int k = doubleSupportStart; k < lines.Count; k++)
                     DoubleSupportFrames.Append(new GH_Integer(k), doubleSupportPath);
             }
 

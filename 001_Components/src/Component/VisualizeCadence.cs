@@ -75,7 +75,7 @@ namespace Components.Component
                     else
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
-                            $"PoseLines 输入第 {path} 分支中含有非 Line 类型的数据（实际为 {goo.TypeName}）。请检查输入！");
+                            $"PoseLines 输入第 {path} 分支中含有非 Line 类型的数据（实际为 {goo?.TypeName ?? "null"}）。请检查输入！");
                         return;
                     }
                 }
@@ -112,6 +112,8 @@ namespace Components.Component
                         strideColor = Color.FromArgb(r, 60, g);
                     }
                     _cachedColors.Add(strideColor);
+                    // 每个颜色都有自己的线分支（即使没有线），绘制时按位置配对
+                    _cachedVisualLines.EnsurePath(path);
                     foreach (var strideIndex in strideIndices)
                     {
                         // Frames with no matching pose branch are skipped silently.

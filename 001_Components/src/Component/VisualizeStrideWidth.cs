@@ -74,7 +74,7 @@ namespace Components.Component
                     {
                         // 如果类型不匹配，直接返回错误
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
-                            $"PoseLines 输入第 {path} 分支中含有非 Line 类型的数据（实际为 {geo.TypeName}）。请检查输入！");
+                            $"PoseLines 输入第 {path} 分支中含有非 Line 类型的数据（实际为 {geo?.TypeName ?? "null"}）。请检查输入！");
                         return;
                     }
                 }
@@ -139,6 +139,8 @@ namespace Components.Component
                     color = System.Drawing.Color.FromArgb(red, 60, blue);
                 }
                 _cachedColors.Add(color);
+                // 每个颜色都有自己的线分支（即使没有线），绘制时按位置配对
+                _cachedVisualLines.EnsurePath(path);
 
                 // 匹配帧路径并提取线条
                 foreach (var frameIndex in indices)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -109,8 +110,8 @@ namespace Components.Component.keypointspaser
 
         /// <summary>
         /// Accepts "x y z", "x,y,z" or either form wrapped in braces. Commas become separators, so
-        /// decimal-comma numbers break into extra parts and are rejected. TryParse uses the current
-        /// culture.
+        /// decimal-comma numbers break into extra parts and are rejected. TryParse reads dot decimals
+        /// whatever the machine's culture.
         /// </summary>
         private Point3d? ParsePoint3d(string s)
         {
@@ -127,9 +128,9 @@ namespace Components.Component.keypointspaser
             if (parts.Length != 3)
                 return null;
 
-            if (double.TryParse(parts[0], out double x) &&
-                double.TryParse(parts[1], out double y) &&
-                double.TryParse(parts[2], out double z))
+            if (double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x) &&
+                double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y) &&
+                double.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out double z))
             {
                 return new Point3d(x, y, z);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -190,11 +191,11 @@ namespace Components.Component.keypointspaser
 
             // Try to convert the resolved keypoint values to Point3d.
             double x, y, z;
-            // Parsing follows the current culture's number format. All three values must succeed,
-            // or null is returned.
-            if (double.TryParse(coords[0], out x) &&
-                double.TryParse(coords[1], out y) &&
-                double.TryParse(coords[2], out z))
+            // Numbers are read with dot decimals whatever the machine's culture. All three values
+            // must succeed, or null is returned.
+            if (double.TryParse(coords[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) &&
+                double.TryParse(coords[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y) &&
+                double.TryParse(coords[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
             {
                 return new Point3d(x, y, z);
             }
