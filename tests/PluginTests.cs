@@ -36,6 +36,8 @@ namespace Tests
         {
             var queue = new DataQueueComponent().Set("Data", "a").Set("RecordCount", 2);
             Gh.Run(queue);
+            // Before the queue is full, the newest record is the last one held.
+            Assert.Equal("{0;*}", queue.One<string>("NewestPath"));
             queue.Set("Data", "b").ExpireSolution(true);
             queue.Set("Data", "c", "d").ExpireSolution(true);
 
@@ -94,12 +96,16 @@ namespace Tests
             var construct = new ConstructMacroBody().Set("Id", 5).Set("UniqueObjectId", "m5").Set("Keypoints", Gh.Points(2).Cast<object>().ToArray())
                 .Set("LocalPositionPerJoint", new Point3d(1, 0, 0)).Set("LocalOrientationPerJoint", Quaternion.Identity).Set("GlobalRootOrientation", root);
             var again = new DeconstructMacroBody().Wire("MacroBody", construct, "MacroBody");
-            Gh.Run(macro, deconstruct, construct, again);
+            var empty = new DeconstructMacroBody().Set("MacroBody", new GHMacroBody());
+            Gh.Run(macro, deconstruct, construct, again, empty);
 
             Assert.Equal(RhinoDataTests.Body(3).Keypoints.Cast<object>(), deconstruct.Out("Keypoints"));
             Assert.Equal(5, again.One<int>("Id"));
             Assert.Equal(root, again.One<Quaternion>("GlobalRootOrientation"));
             Assert.Equal(new object[] { Quaternion.Identity }, again.Out("LocalOrientationPerJoint"));
+            // A wrapper without a body is skipped.
+            Assert.Empty(empty.Errors());
+            Assert.Empty(empty.Out("Id"));
         }
 
         [Fact]

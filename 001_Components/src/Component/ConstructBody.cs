@@ -68,7 +68,7 @@ namespace Components.Component
             
             // ActionState is cast without a range check, so an integer with no named state still
             // passes through. Confidences narrow from double to float. Previewing the output needs
-            // at least 33 keypoints.
+            // at least 34 keypoints.
             var rhinoModel = new RhinoBody
             {
                 Id = id,

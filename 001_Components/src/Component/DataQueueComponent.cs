@@ -116,8 +116,8 @@ namespace Components.Component
 
             // 构建最早和最新项的路径表达式
             oldestPath = "{0;*}"; // 最早的项路径固定为 0；*
-            // With RecordCount 10, this is the text {9;*}.
-            newestPath = $"{{{recordCount - 1};*}}";
+            // The newest record is the last one held: with 10 records, this is the text {9;*}.
+            newestPath = $"{{{_dataQueue.Count - 1};*}}";
 
             // 输出组合后的树
             DA.SetDataTree(0, combinedTree);

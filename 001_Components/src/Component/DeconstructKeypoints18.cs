@@ -78,11 +78,11 @@ namespace Components.Component
 
 
             // 输出每个关键点
-            for (int i = 0; i < keypoints.Count; i++)
+            for (int i = 0; i < keypoints.Count && i < keypointNames.Length; i++)
             {
                 Point3d keypoint = keypoints[i];
                 // Output names must match keypointNames exactly, since outputs are looked up by
-                // name. The list should hold at most 18 points; with fewer, the later outputs stay
+                // name. Points past the 18th are ignored; with fewer, the later outputs stay
                 // empty.
                 DA.SetData(keypointNames[i], keypoint);
             }

@@ -103,10 +103,10 @@ namespace Components.Component
             };
 
             // 输出每个关键点
-            for (int i = 0; i < keypoints.Count; i++)
+            for (int i = 0; i < keypoints.Count && i < keypointNames.Length; i++)
             {
                 Point3d keypoint = keypoints[i];
-                // The list should hold at most 34 points in the order of keypointNames; with
+                // Points follow the order of keypointNames and past the 34th are ignored; with
                 // fewer, the trailing outputs stay empty. Inserting a name into the array shifts
                 // every later point to a different output.
                 DA.SetData(keypointNames[i],keypoint );

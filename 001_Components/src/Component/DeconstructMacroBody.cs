@@ -57,6 +57,9 @@ namespace Components.Component
 
             // 2. 获取 RhinoMacroBody 对象
             RhinoMacroBody macroBody = GHMacroBody.Value;
+            // A wrapper without a body is skipped, as the previews skip it.
+            if (macroBody == null)
+                return;
 
             DA.SetData("Id", macroBody.Id);
             DA.SetData("UniqueObjectId", macroBody.UniqueObjectId);

@@ -34,7 +34,7 @@ namespace Components.GHData
         }
 
         /// <summary>
-        /// Keypoints needs at least 33 entries because the highest index in _connections is 32. A
+        /// Keypoints needs at least 34 entries because the highest index in _connections is 33. A
         /// lower count makes the lookup throw.
         /// </summary>
         public void DrawViewportWires(GH_PreviewWireArgs args)
@@ -109,7 +109,7 @@ namespace Components.GHData
             new [] { 20, 32}, // 右手指
         
             new [] { 0, 22, 23, 24, 25}, // 右腿
-            new [] { 23, 24}, // 右脚
+            new [] { 24, 33}, // 右脚
         
             new [] { 2, 3, 26, 27}, // 躯干
             new[] { 29, 28,27, 30, 31}, // 头部

@@ -34,7 +34,7 @@ namespace Components.GHData
         }
 
         /// <summary>
-        /// Keypoints must hold at least 33 points because _connections reaches index 32. Fewer
+        /// Keypoints must hold at least 34 points because _connections reaches index 33. Fewer
         /// points make the indexer throw.
         /// </summary>
         public void DrawViewportWires(GH_PreviewWireArgs args)
@@ -108,7 +108,7 @@ namespace Components.GHData
             new [] { 20, 32}, // 右手指
         
             new [] { 0, 22, 23, 24, 25}, // 右腿
-            new [] { 23, 24}, // 右脚
+            new [] { 24, 33}, // 右脚
         
             new [] { 2, 3, 26, 27}, // 躯干
             new[] { 29, 28,27, 30, 31}, // 头部
