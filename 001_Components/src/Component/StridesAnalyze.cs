@@ -71,8 +71,10 @@ namespace Components.Component
             if (!DA.GetData(1, ref zThreshold)) return;
             if (!DA.GetData(2, ref frameIndex)) return;
 
-            // 清除上一个文件的预览，读不了的文件不再显示旧的线段
+            // 清除之前创建的曲线
             poseLineColors.Clear();
+            // The tree is replaced and the other two lists are cleared before the file is read, so
+            // a failed or changed file leaves nothing stale for the preview to draw.
             poseLinesStructure = new GH_Structure<GH_Line>();
             singleFrameLines.Clear();
 
@@ -163,13 +165,6 @@ namespace Components.Component
                 // Only the Noitom branch passes the raw rows and headers here. Stride numbers and
                 // double-support frames come back through the structures passed in.
                 int strides = Utils2.CalculateStrides(allLeftZ, allRightZ, zThreshold, strideIndicesStructure, footStrikeFrames, doubleSupportFramesStructure, strideFootPointsStructure, strideOrientations, lines, headers);
-
-                // 清除之前创建的曲线
-                poseLineColors.Clear();
-                // The tree is replaced and the other two lists are cleared, so a failed or changed
-                // file leaves nothing stale for the preview to draw.
-                poseLinesStructure = new GH_Structure<GH_Line>();
-                singleFrameLines.Clear();
 
                 for (int i = 1; i < lines.Count; i++)
                 {
@@ -263,9 +258,6 @@ namespace Components.Component
                 // argument 1 is passed as it stands.
                 int strides = Utils2.CalculateStrides2(lines, bodyIndex, zThreshold, out strideIndicesStructure, footStrikeFrames, out doubleSupportFramesStructure, out strideFootPointsStructure, out strideOrientations, out connection, out allLeftZ, out allRightZ, out allOrientations, out keypointsCache, 1);
                 // 生成线条结构
-                poseLineColors.Clear();
-                poseLinesStructure = new GH_Structure<GH_Line>();
-                singleFrameLines.Clear();
                 for (int i = 1; i < lines.Count; i++)
                 {
                     int strideIndex = -1;
