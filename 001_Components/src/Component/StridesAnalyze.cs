@@ -88,7 +88,7 @@ namespace Components.Component
             // 解析表头
             var headers = lines[0];
             bool isValidFile = false;
-            bool isNmmbmmDataFile = false;
+            bool isNoitomDataFile = false;
             bool isNokovDataFile = false;
             // 检查是否为Noitom文件
             string headerLine = string.Join(",", headers);
@@ -97,7 +97,7 @@ namespace Components.Component
             if (headerLine.StartsWith("frame_id,Hip_x,Hip_y,Hip_z,RHip_x,RHip_y,RHip_z,RKnee_x,RKnee_y,RKnee_z,RFoot_x,RFoot_y,RFoot_z,LHip_x,LHip_y,LHip_z,LKnee_x,LKnee_y,LKnee_z,LFoot_x,LFoot_y,LFoot_z,Spine_x,Spine_y,Spine_z,Thorax_x,Thorax_y,Thorax_z,Neck_x,Neck_y,Neck_z,Head_x,Head_y,Head_z,LShoulder_x,LShoulder_y,LShoulder_z,LElbow_x,LElbow_y,LElbow_z,LWrist_x,LWrist_y,LWrist_z,RShoulder_x,RShoulder_y,RShoulder_z,RElbow_x,RElbow_y,RElbow_z,RWrist_x,RWrist_y,RWrist_z"))
             {
                 isValidFile = true;
-                isNmmbmmDataFile = true;
+                isNoitomDataFile = true;
             }
             else if (headerLine.StartsWith("Timestamp,Body,RCS,PyMessage,GhMessage"))
             {
@@ -125,7 +125,7 @@ namespace Components.Component
 
             // Inputs 0 to 2 are read before this point, so a missing path, threshold or frame
             // index leaves every output unset.
-            if (isNmmbmmDataFile)
+            if (isNoitomDataFile)
             {
                 int lfootIndex = Array.IndexOf(headers, "LFoot_z");
                 int rfootIndex = Array.IndexOf(headers, "RFoot_z");
