@@ -64,11 +64,11 @@ namespace Components.Component
             string[] newHeaders = records[0];
             bool isValidCsv = false;
             bool isOldCsv = false;
-            bool isHSI = false;
+            bool isHumanHsiCsv = false;
             // Headers are compared as comma-joined text with a prefix test, so extra trailing
             // columns are accepted but names must match in this exact order. This layout is
             // frame_id followed by x, y, z of 17 joints, 52 columns in all.
-            string[] expectedHSiHeaders = new string[] {
+            string[] expectedHsiHeaders = new string[] {
                         "frame_id", "Hip_x", "Hip_y", "Hip_z", "RHip_x", "RHip_y", "RHip_z", 
                         "RKnee_x", "RKnee_y", "RKnee_z", "RFoot_x", "RFoot_y", "RFoot_z", 
                         "LHip_x", "LHip_y", "LHip_z", "LKnee_x", "LKnee_y", "LKnee_z", 
@@ -83,7 +83,7 @@ namespace Components.Component
             string[] expectedHumanHsiHeaders = new string[] {
                         "Timestamp", "Body", "RCS", "PyMessage", "GhMessage" };
             // 检查HSI样式csv
-            if (String.Join(",", newHeaders).StartsWith(String.Join(",", expectedHSiHeaders)))
+            if (String.Join(",", newHeaders).StartsWith(String.Join(",", expectedHsiHeaders)))
             {
                 isValidCsv = true;
                 isOldCsv = true;
@@ -92,7 +92,7 @@ namespace Components.Component
             else if (String.Join(",", newHeaders).StartsWith(String.Join(",", expectedHumanHsiHeaders)))
             {
                 isValidCsv = true;
-                isHSI = true;
+                isHumanHsiCsv = true;
             }
             if (!isValidCsv)
             {
@@ -137,7 +137,7 @@ namespace Components.Component
 
                 }
             }
-            else if (isHSI)
+            else if (isHumanHsiCsv)
             {
                 int bodyIndex = Array.IndexOf(newHeaders, "Body");
                 if (bodyIndex == -1)
