@@ -81,15 +81,15 @@ namespace RhinoData
             // A count above 12 guarantees that index 12 exists, and so does index 5.
             if (body.Keypoints != null && body.Keypoints.Count > 12)
             {
-                // Indices for Right Shoulder (5) and Left Hip (12)
-                var rightShoulder = body.Keypoints[5];
-                var leftHip = body.Keypoints[12];
+                // Indices for Left Shoulder (5) and Right Shoulder (12)
+                var leftShoulder = body.Keypoints[5];
+                var rightShoulder = body.Keypoints[12];
 
                 // Calculate the direction vector
                 var direction = new Vector3d(
-                    leftHip.X - rightShoulder.X,
-                    leftHip.Y - rightShoulder.Y,
-                    leftHip.Z - rightShoulder.Z
+                    rightShoulder.X - leftShoulder.X,
+                    rightShoulder.Y - leftShoulder.Y,
+                    rightShoulder.Z - leftShoulder.Z
                 );
 
                 // Normalize the direction vector to get orientation

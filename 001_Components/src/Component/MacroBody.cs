@@ -44,8 +44,8 @@ namespace Components.Component
             RhinoBody rhinoBody = body.Value;
             if (rhinoBody == null) return;
 
-            var general = new GHMacroBody(new RhinoMacroBody(rhinoBody));
-            DA.SetData(0, general);
+            var macro = new GHMacroBody(new RhinoMacroBody(rhinoBody));
+            DA.SetData(0, macro);
         }
 
         public override bool IsPreviewCapable => true;

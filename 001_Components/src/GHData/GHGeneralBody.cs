@@ -73,8 +73,8 @@ namespace Components.GHData
                     var pos = Value.Position;
                     // The arrow tip is Position plus Orientation scaled by 0.5. A unit orientation
                     // (0,1,0) from (0,0,0) gives a tip at (0,0.5,0).
-                    var or = pos + Value.Orientation * 0.5;
-                    args.Pipeline.DrawArrow(new Line(pos,or),args.Color);
+                    var tip = pos + Value.Orientation * 0.5;
+                    args.Pipeline.DrawArrow(new Line(pos,tip),args.Color);
                 }
             }
         }
@@ -113,10 +113,10 @@ namespace Components.GHData
             if (Value.BoundingColumn.IsValid)
             {
                 // 由圆柱创建网格
-                var boundingColumnBrep = Mesh.CreateFromCylinder(Value.BoundingColumn,12,12);
+                var boundingColumnMesh = Mesh.CreateFromCylinder(Value.BoundingColumn,12,12);
                 // The column mesh has 12 segments around and 12 along. It is blue at the same
                 // alpha, which tells it apart from the green box.
-                args.Pipeline.DrawMeshShaded(boundingColumnBrep, new DisplayMaterial(Color.FromArgb(100, 0, 0, 255)));
+                args.Pipeline.DrawMeshShaded(boundingColumnMesh, new DisplayMaterial(Color.FromArgb(100, 0, 0, 255)));
             }
         }
 
