@@ -91,11 +91,11 @@ namespace Components.Component
                 // Empty stride branches add no cadence, colour or lines.
                 if(strideIndices.Count>=1)
                 {
-                    double strideValue = (double)strideIndices.Count / frameRate;
+                    double strideTime = (double)strideIndices.Count / frameRate;
                     // Two steps per stride times 60 s per minute, with the 60 taken from
                     // MinCadence, so changing MinCadence changes this too. 30 frames at 30 fps is
                     // 1 s, giving 120 steps/min.
-                    double cadence = 2 / strideValue * MinCadence;
+                    double cadence = 2 / strideTime * MinCadence;
                     _cachedCadences.Add(cadence);
                     Color strideColor;
                     if (cadence < MinCadence)

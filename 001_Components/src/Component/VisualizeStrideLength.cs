@@ -92,11 +92,11 @@ namespace Components.Component
                     // Orientation and foot points are picked by position i, not by the stride
                     // branch path, so all three inputs must list strides in the same order.
                     var orientation = orientations[i];
-                    var footPointL = footPointsTree.get_DataItem(new GH_Path(i), 0).Value;
-                    var footPointH = footPointsTree.get_DataItem(new GH_Path(i), 2).Value;
+                    var startFootPoint = footPointsTree.get_DataItem(new GH_Path(i), 0).Value;
+                    var nextStartFootPoint = footPointsTree.get_DataItem(new GH_Path(i), 2).Value;
                     // Point difference dotted with the orientation, a true distance only for a
                     // unit vector. From (0,0,0) to (1.2,0.1,0) along (1,0,0) gives 1.2.
-                    double strideLength = (footPointH - footPointL) * orientation;
+                    double strideLength = (nextStartFootPoint - startFootPoint) * orientation;
                     _cachedLengths.Add(strideLength);
                     Color strideColor;
                     if (strideLength < 0.8)
