@@ -8,7 +8,7 @@ namespace Components
     {
         public const string CATEGORY_NAME = "BodyAnalytics";
         public const string SUBCATEGORY_NAME_DATA = "Data";
-        public const string SUBCATEGORY_NAME_TRANSFORM = "Connection";
+        public const string SUBCATEGORY_NAME_CONNECTION = "Connection";
 
         public const string SUBCATEGORY_NAME_L1 = "L1-GeneralBody";
 
@@ -16,6 +16,6 @@ namespace Components
 
         public const string SUBCATEGORY_NAME_L3 = "L3-MicroBody";
 
-        public const string SUBCATEGORY_NAME_F = "Processing";
+        public const string SUBCATEGORY_NAME_PROCESSING = "Processing";
     }
 }

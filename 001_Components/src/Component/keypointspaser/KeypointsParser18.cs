@@ -19,7 +19,7 @@ namespace Components.Component.keypointspaser
         /// Initializes a new instance of the KeypointsParser18 class.
         /// </summary>
         public KeypointsParser18()
-          : base("KeypointsParser18", "KP18", "解析18个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_F)
+          : base("KeypointsParser18", "KP18", "解析18个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_PROCESSING)
         {
         }
 

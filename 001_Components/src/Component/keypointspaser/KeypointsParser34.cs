@@ -19,7 +19,7 @@ namespace Components.Component.keypointspaser
         /// Initializes a new instance of the KeypointsParser34 class.
         /// </summary>
         public KeypointsParser34()
-          : base("KeypointsParser34", "KP34", "解析34个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_F)
+          : base("KeypointsParser34", "KP34", "解析34个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_PROCESSING)
         {
         }
 

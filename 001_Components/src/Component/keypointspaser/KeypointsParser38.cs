@@ -18,7 +18,7 @@ namespace Components.Component.keypointspaser
         /// Initializes a new instance of the KeypointsParser38 class.
         /// </summary>
         public KeypointsParser38()
-          : base("KeypointsParser38", "KP38", "解析38个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_F)
+          : base("KeypointsParser38", "KP38", "解析38个关键点数据", Constants.CATEGORY_NAME, Constants.SUBCATEGORY_NAME_PROCESSING)
         {
         }
 
