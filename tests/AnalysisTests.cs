@@ -114,11 +114,11 @@ namespace Tests
             Gh.Run(split);
 
             Assert.Equal("文件拆分完成", split.Status());
-            var rows = Components.Component.Utils2.ReadCsvWithTextFieldParser(Path.Combine(Path.GetDirectoryName(source), "2_walk.csv"));
+            var rows = Components.Component.Utils2.ReadCsv(Path.Combine(Path.GetDirectoryName(source), "2_walk.csv"));
             Assert.Equal(24, rows.Count);
             Assert.Equal(new[] { 7, 8 }, Enumerable.Range(0, rows.Count).Where(i => rows[i][1].Contains("\"Id\":2")));
             Assert.DoesNotContain(rows, row => row[1].Contains("\"Id\":1"));
-            Assert.Equal(21, Components.Component.Utils2.ReadCsvWithTextFieldParser(Path.Combine(Path.GetDirectoryName(source), "1_walk.csv"))
+            Assert.Equal(21, Components.Component.Utils2.ReadCsv(Path.Combine(Path.GetDirectoryName(source), "1_walk.csv"))
                 .Count(row => row[1].Contains("\"Id\":1")));
         }
 

@@ -53,7 +53,7 @@ namespace Components.Component
             }
 
             // records[0] is taken as the header row, and every later entry is one recorded frame.
-            var records = Utils2.ReadCsvWithTextFieldParser(csvPath);
+            var records = Utils2.ReadCsv(csvPath);
             if (records.Count == 0)
             {
                 DA.SetData(0, "文件为空");

@@ -46,7 +46,7 @@ namespace Components.Component
                 return;
             }
 
-            var records = Utils2.ReadCsvWithTextFieldParser(csvPath);
+            var records = Utils2.ReadCsv(csvPath);
             if (records.Count == 0)
             {
                 DA.SetData(0, "文件为空");

@@ -78,7 +78,7 @@ namespace Components.Component
             poseLinesStructure = new GH_Structure<GH_Line>();
             singleFrameLines.Clear();
 
-            var lines = Utils2.ReadCsvWithTextFieldParser(filePath);
+            var lines = Utils2.ReadCsv(filePath);
             if (lines.Count == 0)
             {
                 DA.SetData(0, "文件为空");

@@ -17,7 +17,7 @@ namespace Components.Component
 {
     public static class Utils2
     {
-        public static List<string[]> ReadCsvWithTextFieldParser(string filePath)
+        public static List<string[]> ReadCsv(string filePath)
         {
             List<string[]> data = new List<string[]>();
             var config = new CsvHelper.Configuration.CsvConfiguration(CultureInfo.InvariantCulture)
@@ -35,7 +35,7 @@ namespace Components.Component
                     List<string> row = new List<string>();
 
                     // Parser.Count is the field count of the current record, so rows can differ in
-                    // length. The header row is not returned.
+                    // length. The header row is returned as the first row.
                     for (int i = 0; i < csvReader.Parser.Count; i++)
                     {
                         row.Add(csvReader.GetField(i));
