@@ -107,15 +107,14 @@ namespace Components.Component
                     return result;
 
                 // Items that are not GHGeneralBody, or that hold a null Value, are skipped.
-                var results = Params.Output[0].VolatileData.AllData(true);
-                foreach (var result0 in results)
+                foreach (var item in Params.Output[0].VolatileData.AllData(true))
                 {
-                    var result1 = result0 as GHGeneralBody;
-                    if (result1 != null)
+                    var generalBody = item as GHGeneralBody;
+                    if (generalBody != null)
                     {
-                        if (result1.Value != null)
+                        if (generalBody.Value != null)
                         {
-                            result.Union(result1.ClippingBox);
+                            result.Union(generalBody.ClippingBox);
                         }
                     }
                 }

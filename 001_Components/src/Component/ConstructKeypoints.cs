@@ -106,12 +106,11 @@ namespace Components.Component
                 if (Params.Output[0].VolatileData.IsEmpty)
                     return result;
 
-                var results = Params.Output[0].VolatileData.AllData(true);
-                foreach (var result0 in results)
+                foreach (var item in Params.Output[0].VolatileData.AllData(true))
                 {
                     // Only GH_Point items with a valid value widen the box. Anything else in the
                     // output is ignored.
-                    var point = result0 as GH_Point;
+                    var point = item as GH_Point;
                     if (point != null)
                     {
                         if (point.Value.IsValid)

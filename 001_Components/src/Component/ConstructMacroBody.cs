@@ -81,16 +81,15 @@ namespace Components.Component
                 if (Params.Output[0].VolatileData.IsEmpty)
                     return result;
 
-                var results = Params.Output[0].VolatileData.AllData(true);
-                foreach (var result0 in results)
+                foreach (var item in Params.Output[0].VolatileData.AllData(true))
                 {
                     // Items that are not GHMacroBody, or that hold a null Value, are skipped.
-                    var result1 = result0 as GHMacroBody;
-                    if (result1 != null)
+                    var macroBody = item as GHMacroBody;
+                    if (macroBody != null)
                     {
-                        if (result1.Value != null)
+                        if (macroBody.Value != null)
                         {
-                            result.Union(result1.ClippingBox);
+                            result.Union(macroBody.ClippingBox);
                         }
                     }
                 }

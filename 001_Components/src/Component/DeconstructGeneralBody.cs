@@ -77,13 +77,13 @@ namespace Components.Component
         {
 
             // 1. 从 GH 中读取输入数据
-            GHGeneralBody GHGeneralBody = null;
+            GHGeneralBody ghGeneralBody = null;
             // With no body on the input, every output stays empty for this iteration.
-            if (!DA.GetData("GeneralBody", ref GHGeneralBody))
+            if (!DA.GetData("GeneralBody", ref ghGeneralBody))
                 return;
 
             // 2. 获取 RhinoGeneralBody 对象
-            RhinoGeneralBody generalBody = GHGeneralBody.Value;
+            RhinoGeneralBody generalBody = ghGeneralBody.Value;
 
             // 3. 将 Id 输出
             DA.SetData("Id", generalBody.Id);

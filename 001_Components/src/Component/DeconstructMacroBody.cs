@@ -50,13 +50,13 @@ namespace Components.Component
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // 1. 从 GH 中读取输入数据
-            GHMacroBody GHMacroBody = null;
+            GHMacroBody ghMacroBody = null;
             // Without a MacroBody on the input, no outputs are set and nothing is hidden.
-            if (!DA.GetData("MacroBody", ref GHMacroBody))
+            if (!DA.GetData("MacroBody", ref ghMacroBody))
                 return;
 
             // 2. 获取 RhinoMacroBody 对象
-            RhinoMacroBody macroBody = GHMacroBody.Value;
+            RhinoMacroBody macroBody = ghMacroBody.Value;
             // A wrapper without a body is skipped, as the previews skip it.
             if (macroBody == null)
                 return;
@@ -84,7 +84,7 @@ namespace Components.Component
                         // For each MacroBody found on any input, the body read in step 1 is cast;
                         // on success the result is marked hidden, and a failed cast only writes a
                         // line to the Rhino command line while the outputs above remain set.
-                        if (GHMacroBody.CastTo(ref dst))
+                        if (ghMacroBody.CastTo(ref dst))
                         {
                             dst.Hidden = true; // 隐藏对象
                         }
