@@ -196,7 +196,7 @@ namespace Components.Component
                     // every row.
                     for (int j = 0; j < strideIndicesStructure.Branches.Count; j++)
                     {
-                        if (strideIndicesStructure.Branches[j].Any(g => ((GH_Integer)g).Value == i))
+                        if (strideIndicesStructure.Branches[j].Any(g => g.Value == i))
                         {
                             strideIndex = j;
                             break;
@@ -263,7 +263,7 @@ namespace Components.Component
                     int strideIndex = -1;
                     for (int j = 0; j < strideIndicesStructure.Branches.Count; j++)
                     {
-                        if (strideIndicesStructure.Branches[j].Any(g => ((GH_Integer)g).Value == i))
+                        if (strideIndicesStructure.Branches[j].Any(g => g.Value == i))
                         {
                             strideIndex = j;
                             break;

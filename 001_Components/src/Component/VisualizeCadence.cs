@@ -137,7 +137,7 @@ namespace Components.Component
             for (int i = 0; i < _cachedVisualLines.PathCount; i++)
             {
                 GH_Path path = _cachedVisualLines.Paths[i];
-                var items = _cachedVisualLines.get_Branch(path).Cast<GH_Line>().ToList() as System.Collections.Generic.List<GH_Line>;
+                var items = _cachedVisualLines.get_Branch(path).Cast<GH_Line>().ToList();
                 // Colour i is paired with the i-th visual-line branch by position, not by path;
                 // missing colours fall back to red.
                 Color col = _cachedColors.Count > i ? _cachedColors[i] : Color.Red;

@@ -42,14 +42,11 @@ namespace Components.GHData
             // 获取关键点坐标
             var keypoints = Value.Keypoints;
 
-            // 定义需要连接的关键点序列
-            var connections = _connections;
-
             // 构建线段集合
             var lines = new List<Line>();
 
             // 遍历所有连接
-            foreach (var connection in connections)
+            foreach (var connection in _connections)
             {
                 // 按照序列创建线段
                 for (int i = 0; i < connection.Length - 1; i++)
