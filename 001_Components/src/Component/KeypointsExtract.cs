@@ -112,7 +112,7 @@ namespace Components.Component
                     List<Point3d> newPoints = new List<Point3d>();
                     // Joint j occupies columns 3j+1 to 3j+3 after frame_id; for j = 2 that is
                     // columns 7, 8 and 9, RKnee_x/y/z.
-                    for (int j = 0; j < 17; j++)
+                    for (int j = 0; j < Utils2.Keypoints.Count; j++)
                     {
                         double x, y, z;
                         // One unparsable coordinate aborts the whole extraction, and the status

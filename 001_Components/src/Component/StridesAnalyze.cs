@@ -172,7 +172,7 @@ namespace Components.Component
                     List<Point3d> pointsList = new List<Point3d>();
                     
                     // 提取所有关键点的三维坐标
-                    for (int j = 0; j < 17; j++) // Noitom模型有17个关键点
+                    for (int j = 0; j < Utils2.Keypoints.Count; j++) // Noitom模型有17个关键点
                     {
                         if (double.TryParse(fields[3 * j + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out double x) &&
                             double.TryParse(fields[3 * j + 2], NumberStyles.Float, CultureInfo.InvariantCulture, out double y) &&
@@ -207,8 +207,8 @@ namespace Components.Component
                     // palette reuses colour 2.
                     Color lineColor = strideIndex >= 0 ? Utils2.Palette[strideIndex % Utils2.Palette.Length] : Color.Gray;
 
-                    // The connection set is chosen by the keypoint count in Utils2, not by the 17
-                    // points parsed here. Any index it contains must stay below 17.
+                    // The connection set is chosen by the keypoint count in Utils2, the same count
+                    // parsed here. Any index it contains must stay below 17.
                     var connections = Utils2.Connections[Utils2.Keypoints.Count];
                     for (int c = 0; c < connections.Length; c++)
                     {
