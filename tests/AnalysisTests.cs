@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The recorded-walk jobs: extraction, parsing, splitting, strides and their visualizers.</summary>
+    /// <summary>The recorded-walk components: extraction, parsing, splitting, strides and their visualizers.</summary>
     public class AnalysisTests
     {
         private static readonly string[] Joints17 = ["Hip", "RHip", "RKnee", "RFoot", "LHip", "LKnee", "LFoot", "Spine", "Thorax", "Neck", "Head", "LShoulder", "LElbow", "LWrist", "RShoulder", "RElbow", "RWrist"];

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The network jobs against the server stand-in, on a free loopback port.</summary>
+    /// <summary>The network components against the server stand-in, on a free loopback port.</summary>
     public class ConnectionTests : IDisposable
     {
         private readonly StringWriter _log = new();
